@@ -35,9 +35,9 @@ namespace ZenleVia
 			m_OptionTabPage = new OptionTab( this );
 			m_ResultNum = 0;
 			// オプションの設定
-			SetKeyOption( WebImageSearch.SerchKeyOption.AND );
-			SetFormatOption( WebImageSearch.SerchFormatOption.All );
-			SetColorOption( WebImageSearch.SerchColorOption.All );
+			SetKeyOption( WebImageSearch.SerchKeyOption.KEY_AND );
+			SetFormatOption( WebImageSearch.SerchFormatOption.IMAGE_ALL );
+			SetColorOption( WebImageSearch.SerchColorOption.COLOR_ALL );
 			SetAdultOption( false );
 			SetSerchSizeOptionW( 640 );
 			SetSerchSizeOptionH( 480 );

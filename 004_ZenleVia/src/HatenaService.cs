@@ -273,7 +273,7 @@ namespace ZenleVia
 		int m_SerchStartIndex;
 
 		//検索先
-		SerchTargetType m_SerchTargetType;
+		public SerchTargetType m_SerchTargetType;
 
 		private int m_ResultNum;
 		OptionTab m_OptionTabPage;

@@ -52,9 +52,9 @@ namespace ZenleVia
 			//	パネル初期化
 			//
 			// オプション
-			SetKeyOption( SerchKeyOption.SERCH_KEY_AND );
-			SetFormatOption( SerchFormatOption.SERCH_FILE_ALL );
-			SetColorOption( SerchColorOption.SERCH_COLOR_ALL );
+			SetKeyOption( SerchKeyOption.KEY_AND );
+			SetFormatOption( SerchFormatOption.IMAGE_ALL );
+			SetColorOption( SerchColorOption.COLOR_ALL );
 			SetAdultOption( false );
 			SetSerchSizeOptionW( 640 );
 			SetSerchSizeOptionH( 480 );

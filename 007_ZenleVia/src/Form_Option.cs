@@ -457,6 +457,10 @@ namespace ZenleVia
 		///-------------------------------------------
 		private void Form_Option_Load(object sender, System.EventArgs e)
 		{
+			// Mono の ShowDialog は埋め込んだプラグインのページを無効にしてしまうので戻す
+			foreach( WebImageSearch.IWebImageSearch service in m_App.m_WebImageSearch ) {
+				service.OptionTabProperty.Enabled = true;
+			}
 		}
 
 		private void button_Cancel_Click(object sender, System.EventArgs e)

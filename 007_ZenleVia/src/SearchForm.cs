@@ -779,7 +779,7 @@ namespace ZenleVia
 					Console.WriteLine("SAVEファイルタイプ[" + dialog.FilterIndex.ToString() + "]");
 					// The image exported is the last one written to temp.bmp, that is, the
 					// wallpaper set most recently.
-					using (Bitmap bmp = new Bitmap(Application.StartupPath + "\\temp.bmp"))
+					using (Bitmap bmp = new Bitmap(Path.Combine(Application.StartupPath, "temp.bmp")))
 					{
 						switch (dialog.FilterIndex)
 						{

@@ -30,7 +30,7 @@ namespace ZenleVia
 			System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(bitmapFile);
 			// Every call overwrites the same temp.bmp. SaveWallpaper in SearchForm reads this file
 			// back as "the current wallpaper", so the path must stay the same in both places.
-			string PATH = System.Windows.Forms.Application.StartupPath+"\\temp.bmp";
+			string PATH = Path.Combine(System.Windows.Forms.Application.StartupPath, "temp.bmp");
 			System.Console.WriteLine(PATH);
 			bmp.Save(PATH,System.Drawing.Imaging.ImageFormat.Bmp);
             Util_SetWallpaper(PATH, (int)style);
@@ -55,7 +55,7 @@ namespace ZenleVia
             strm_BG.Close();
             // This is the same temp.bmp as in SetWallpaper, so the downloaded image becomes the
             // file that "save wallpaper" exports.
-            string PATH = System.Windows.Forms.Application.StartupPath + "\\temp.bmp";
+            string PATH = Path.Combine(System.Windows.Forms.Application.StartupPath, "temp.bmp");
             bmp_BG.Save(PATH, System.Drawing.Imaging.ImageFormat.Bmp);
 
             Util_SetWallpaper(PATH, (int)style);
