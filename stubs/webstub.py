@@ -54,7 +54,7 @@ class Image:
 		self.date = rnd.randint(0, 3650)
 		self.favorites = rnd.randint(0, 500)
 		# a few images answer 404, among them the first tiger
-		self.broken = ident % 41 == 0 or ident == 7
+		self.broken = ident % 43 == 0 or ident == 7
 		self.has_original = ident % 7 != 0
 		self.rgb = (rnd.randint(0, 255), rnd.randint(0, 255), rnd.randint(0, 255))
 		if not self.color:

@@ -8,11 +8,24 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using WebImageSearch;
 
-// WinForms とカレントフォルダ, プロキシはプロセス全体で共有するので並列には走らせない
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 namespace ZenleVia.Tests
 {
+	/// <summary>
+	/// WinForms とカレントフォルダ, プロキシはプロセス全体で共有するので, テストはすべてこの
+	/// コレクションで順に走らせ, 最後に Web の代役を止める
+	/// </summary>
+	[Xunit.CollectionDefinition("App")]
+	public class AppCollection : Xunit.ICollectionFixture<AppCollection.Stub>
+	{
+		public class Stub : IDisposable
+		{
+			public void Dispose()
+			{
+				Harness.StopStub();
+			}
+		}
+	}
+
 	/// <summary>
 	/// テストの共通部品: Web の代役 (stubs/webstub.py) を空いているポートで起動し,
 	/// 作業フォルダを用意し, プログラムと同じ手順でプラグインとメインウィンドウを立ち上げる。
@@ -52,9 +65,17 @@ namespace ZenleVia.Tests
 					s_Stub.ErrorDataReceived += (s, e) => { };
 					s_Stub.BeginErrorReadLine();
 					s_Stub.StandardOutput.ReadLine();	// "listening" の行を待つ
-					AppDomain.CurrentDomain.ProcessExit += (s, e) => s_Stub.Kill();
 				}
 				return s_Port;
+			}
+		}
+
+		public static void StopStub()
+		{
+			if (s_Stub != null)
+			{
+				s_Stub.Kill();
+				s_Stub = null;
 			}
 		}
 

@@ -12,6 +12,7 @@ namespace ZenleVia.Tests
 	/// <summary>
 	/// 検索プラグイン (ジョブ 12-17): out/Plugin から読み込んだ本物のクラスで, Web の代役を相手に検索する
 	/// </summary>
+	[Collection("App")]
 	public class PluginTests
 	{
 		public PluginTests()

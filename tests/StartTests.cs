@@ -8,6 +8,7 @@ namespace ZenleVia.Tests
 	/// <summary>
 	/// 起動 (ジョブ 1): 設定ファイルの無いフォルダで開くとプラグイン 5 個が既定値で読み込まれる
 	/// </summary>
+	[Collection("App")]
 	public class StartTests
 	{
 		[Fact]

@@ -211,6 +211,7 @@ namespace ZenleVia
 							break;
 					}
 				}
+				reader.Close();
 			}
 			catch (System.Xml.XmlException e)
 			{
@@ -310,6 +311,7 @@ namespace ZenleVia
 							break;
 					}
 				}
+				reader.Close();
 
 				//オリジナルをとれなかった場合はここで格納
 				if (!is_GetOriginal)

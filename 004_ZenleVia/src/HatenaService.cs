@@ -104,7 +104,7 @@ namespace ZenleVia
 							break;
 					}
 				}
-
+				reader.Close();
 			}catch(XmlException e){
 				Console.WriteLine(e.GetType().FullName + "の例外が発生しました。");
 				Console.WriteLine("XML解析エラー");

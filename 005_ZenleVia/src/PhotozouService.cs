@@ -100,6 +100,7 @@ namespace ZenleVia
                         }
                     }
                 }
+                reader.Close();
             }
             catch (XmlException exception1)
             {

@@ -192,6 +192,7 @@ namespace ZenleVia
 						break;
 					} //end switch
 				}
+				reader.Close();
 			}catch( XmlException e )
 			{
 				Console.WriteLine( e.GetType().FullName + "の例外が発生しました。");

@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ZenleVia.Tests
+{
+	/// <summary>
+	/// 設定ダイアログ (ジョブ 10, 11): メニューの 設定 から開き, 決定かキャンセルで閉じる
+	/// </summary>
+	[Collection("App")]
+	public class OptionDialogTests
+	{
+		[Fact]
+		public void EveryPluginPageIsUsableAndSwitchesWithTheList()
+		{
+			using (SearchForm form = Harness.StartApp(null))
+			{
+				AppWork app = Harness.App(form);
+				List<string> seen = new List<string>();
+				Harness.WithDialog(form, dialog =>
+				{
+					ComboBox engines = Harness.Field<ComboBox>(dialog, "comboBox_EngineSelect");
+					for (int i = 0; i < engines.Items.Count; i++)
+					{
+						engines.SelectedIndex = i;
+						foreach (var service in app.m_WebImageSearch)
+						{
+							Form page = service.OptionTabProperty;
+							if (page.Visible != (service == app.m_WebImageSearch[i]) || !page.Enabled)
+							{
+								seen.Add(service.Name + " visible=" + page.Visible + " enabled=" + page.Enabled + " at " + i);
+							}
+						}
+					}
+					CheckBox proxy = Harness.Field<CheckBox>(dialog, "checkBox_ProxyUse");
+					proxy.Checked = false;
+					if (Harness.Field<TextBox>(dialog, "textBox_ProxyPort").Enabled)
+					{
+						seen.Add("port box stays enabled");
+					}
+					Harness.Field<Button>(dialog, "button_Cancel").PerformClick();
+				});
+				Assert.Empty(seen);
+			}
+		}
+
+		[Fact]
+		public void OkWritesSettingsBackSavesAndSearchesAgain()
+		{
+			using (SearchForm form = Harness.StartApp(null))
+			{
+				AppWork app = Harness.App(form);
+				Harness.Search(form, "tiger river");
+				int and = app.m_ResultNum;
+				Harness.WithDialog(form, dialog =>
+				{
+					Harness.Field<NumericUpDown>(dialog, "ChangeTimeM").Value = 2;
+					Harness.Field<NumericUpDown>(dialog, "ChangeTimeS").Value = 5;
+					Harness.Field<ComboBox>(dialog, "comboBox1").SelectedIndex = 2;
+					Harness.Field<TextBox>(dialog, "textBox_ProxyPort").Text = "abc";
+					Harness.Option<ComboBox>(app.GetWebService(), "comboBox4").SelectedIndex = 0;
+					Harness.Field<Button>(dialog, "button_ok").PerformClick();
+				});
+				Assert.Equal(125, app.m_WallChangeTime);
+				Assert.Equal(AppWork.WallpaperLocation.Stretch, app.m_WallLocate);
+				Assert.Equal(Harness.Port, app.m_ProxyPort);
+				// or 検索に変わり, 決定の後の検索で件数が増える
+				Assert.True(app.m_ResultNum > and);
+				Assert.Contains("<m_WallChangeTime>125</m_WallChangeTime>", File.ReadAllText("ZenleVia.xml"));
+				Assert.Contains("KEY_OR", File.ReadAllText("ZenleVia.YahooService.xml"));
+
+				Harness.WithDialog(form, dialog =>
+				{
+					Harness.Field<TextBox>(dialog, "textBox_ProxyPort").Text = "";
+					Harness.Field<Button>(dialog, "button_ok").PerformClick();
+				});
+				Assert.Equal(Harness.Port, app.m_ProxyPort);
+			}
+		}
+
+		[Fact]
+		public void CancelChangesNothing()
+		{
+			using (SearchForm form = Harness.StartApp(null))
+			{
+				AppWork app = Harness.App(form);
+				string saved = File.ReadAllText("ZenleVia.xml");
+				Harness.WithDialog(form, dialog =>
+				{
+					Harness.Field<NumericUpDown>(dialog, "ChangeTimeM").Value = 7;
+					Harness.Field<ComboBox>(dialog, "comboBox1").SelectedIndex = 1;
+					Harness.Field<CheckBox>(dialog, "checkBox_ProxyUse").Checked = false;
+					Harness.Option<CheckBox>(app.GetWebService(), "checkBox_adult_ok").Checked = true;
+					Harness.Field<Button>(dialog, "button_Cancel").PerformClick();
+				});
+				Assert.Equal(3600, app.m_WallChangeTime);
+				Assert.Equal(AppWork.WallpaperLocation.Center, app.m_WallLocate);
+				Assert.True(app.m_ProxyUse);
+				Assert.Equal(saved, File.ReadAllText("ZenleVia.xml"));
+				Assert.False(File.Exists("ZenleVia.YahooService.xml"));
+			}
+		}
+	}
+}
