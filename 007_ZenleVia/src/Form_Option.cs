@@ -504,6 +504,8 @@ namespace ZenleVia
 			m_App.GetWebService().OptionTabProperty.Hide();
 			m_App.m_SelectEngineIndex = comboBox_EngineSelect.SelectedIndex;
 			m_App.GetWebService().OptionTabProperty.Show();
+			// Mono の Show はページを前面に出してプラグインの一覧を隠すので, 開いた時と同じ背面に戻す
+			m_App.GetWebService().OptionTabProperty.SendToBack();
 		}
 	}
 }
