@@ -21,6 +21,7 @@ namespace ZenleVia.Tests
 				Harness.WithDialog(form, dialog =>
 				{
 					ComboBox engines = Harness.Field<ComboBox>(dialog, "comboBox_EngineSelect");
+					TabPage holder = Harness.Field<TabPage>(dialog, "tabPage_Option");
 					for (int i = 0; i < engines.Items.Count; i++)
 					{
 						engines.SelectedIndex = i;
@@ -30,6 +31,11 @@ namespace ZenleVia.Tests
 							if (page.Visible != (service == app.m_WebImageSearch[i]) || !page.Enabled)
 							{
 								seen.Add(service.Name + " visible=" + page.Visible + " enabled=" + page.Enabled + " at " + i);
+							}
+							// 選んだページは検索タブに収まり, 一番下のコントロールまで見える
+							if (page.Visible && !holder.ClientRectangle.Contains(page.Bounds))
+							{
+								seen.Add(service.Name + " " + page.Bounds + " outside " + holder.ClientRectangle);
 							}
 						}
 					}

@@ -80,6 +80,8 @@ namespace ZenleVia
 			for( int i = 0; i < App.m_PluginInfo.Length; i ++ ) {
 				comboBox_EngineSelect.Items.Add( App.m_WebImageSearch[i].Name);
 				App.m_WebImageSearch[i].OptionTabProperty.Hide();
+				// ダイアログがページごと拡大するので, ページ自身ではもう拡大しない (Mono では二重に大きくなる)
+				App.m_WebImageSearch[i].OptionTabProperty.AutoScale = false;
 
 				// このﾀﾌﾞは初めからすべてコントロールしないと表示されない
 				tabPage_Option.Controls.Add(App.m_WebImageSearch[i].OptionTabProperty);
