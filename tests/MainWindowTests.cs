@@ -94,6 +94,15 @@ namespace ZenleVia.Tests
 				Assert.Equal(app.m_ResultList[49].url, Harness.Status(form));
 				Assert.Equal("検索結果 約 " + app.m_ResultNum + " 件中 " + app.m_ResultNum + "件目", Harness.Label(form));
 
+				// さらに戻ってページの区切りを越え, 1 ページ分より手前から始まるページの前へ: 開始位置は 0
+				while (app.m_StartIndex > 0 && app.m_WallIndex >= app.m_StartIndex)
+				{
+					Harness.Click(form, "button_Before", 1);
+				}
+				Assert.Equal(0, app.m_StartIndex);
+				Assert.Equal(app.m_WallIndex, app.m_UrlIndex);
+				Assert.Equal(app.m_ResultList[app.m_UrlIndex].url, Harness.Status(form));
+
 				// 1 ページに収まる場合: tiger の 2 件目から戻ると 1 件目は 404, その前 (最後) へ
 				Harness.Search(form, "tiger");
 				Harness.Click(form, "button_Before", 1);

@@ -18,7 +18,7 @@ namespace ZenleVia.Tests
 			{
 				AppWork app = Harness.App(form);
 				List<string> seen = new List<string>();
-				Harness.WithDialog(form, dialog =>
+				System.Action<Form_Option> walk = dialog =>
 				{
 					ComboBox engines = Harness.Field<ComboBox>(dialog, "comboBox_EngineSelect");
 					TabPage holder = Harness.Field<TabPage>(dialog, "tabPage_Option");
@@ -46,7 +46,10 @@ namespace ZenleVia.Tests
 						seen.Add("port box stays enabled");
 					}
 					Harness.Field<Button>(dialog, "button_Cancel").PerformClick();
-				});
+				};
+				Harness.WithDialog(form, walk);
+				// 開き直してもページは拡大し直されず, 検索タブに収まったまま
+				Harness.WithDialog(form, walk);
 				Assert.Empty(seen);
 			}
 		}
@@ -88,9 +91,10 @@ namespace ZenleVia.Tests
 		[Fact]
 		public void CancelChangesNothing()
 		{
-			using (SearchForm form = Harness.StartApp(null))
+			using (SearchForm form = Harness.StartApp(a => { a.m_AutoChange = true; a.m_SerchText = "tiger"; }))
 			{
 				AppWork app = Harness.App(form);
+				int engine = app.m_SelectEngineIndex;
 				string saved = File.ReadAllText("ZenleVia.xml");
 				Harness.WithDialog(form, dialog =>
 				{
@@ -98,8 +102,12 @@ namespace ZenleVia.Tests
 					Harness.Field<ComboBox>(dialog, "comboBox1").SelectedIndex = 1;
 					Harness.Field<CheckBox>(dialog, "checkBox_ProxyUse").Checked = false;
 					Harness.Option<CheckBox>(app.GetWebService(), "checkBox_adult_ok").Checked = true;
+					Harness.Field<ComboBox>(dialog, "comboBox_EngineSelect").SelectedIndex = (engine + 1) % app.m_WebImageSearch.Length;
 					Harness.Field<Button>(dialog, "button_Cancel").PerformClick();
 				});
+				// 使うプラグインも元のまま, 自動変更のタイマーも動き続ける
+				Assert.Equal(engine, app.m_SelectEngineIndex);
+				Assert.True(Harness.Field<Timer>(form, "timer_WallChange").Enabled);
 				Assert.Equal(3600, app.m_WallChangeTime);
 				Assert.Equal(AppWork.WallpaperLocation.Center, app.m_WallLocate);
 				Assert.True(app.m_ProxyUse);

@@ -149,6 +149,14 @@ namespace ZenleVia.Tests
 			hatena.SetPluginOption_FromDialog();
 			items = Harness.Search(hatena, "macro", 0);
 			Assert.True(hatena.GetResultNum() > items.Length && items.Length == 50);
+			// 検索ページが取れない (つながらない) ときは例外にならず 0 件
+			System.Net.Sockets.TcpListener closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			closed.Start();
+			new AppWork().SetProxy(true, "127.0.0.1", ((IPEndPoint)closed.LocalEndpoint).Port);
+			closed.Stop();
+			Assert.Empty(Harness.Search(hatena, "macro", 0));
+			Assert.Equal(0, hatena.GetResultNum());
+			new AppWork().SetProxy(true, "127.0.0.1", Harness.Port);
 			Assert.Empty(Harness.Search(hatena, "nothing", 0));
 			Assert.Equal(0, hatena.GetResultNum());
 		}
@@ -181,6 +189,8 @@ namespace ZenleVia.Tests
 				Tuple.Create("YahooService", "checkBox_adult_ok"),
 				Tuple.Create("GoogleService", "checkBox_adult_ok"),
 			};
+			// 壊れた設定ファイルは既定値で読み, 閉じてあるので上書き保存できる
+			File.WriteAllText("ZenleVia.YahooService.xml", "<broken");
 			foreach (var c in cases)
 			{
 				PluginInfo saved = Harness.Plugin(c.Item1);

@@ -139,10 +139,11 @@ namespace ZenleVia
 		int ReadXML(string url, WebImageSearch.SerchResult[] result_list)
 		{
 			int receiveNum = 0;
+			System.Xml.XmlTextReader reader = null;
 			// XmlTextReaderを使ってファイルを開く
 			try
 			{
-				System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(url);
+				reader = new System.Xml.XmlTextReader(url);
 				reader.DtdProcessing = System.Xml.DtdProcessing.Ignore;
 
 				//一時情報
@@ -211,7 +212,6 @@ namespace ZenleVia
 							break;
 					}
 				}
-				reader.Close();
 			}
 			catch (System.Xml.XmlException e)
 			{
@@ -223,6 +223,14 @@ namespace ZenleVia
 			catch (System.Exception e)
 			{
 				System.Console.WriteLine(e.GetType().FullName + "の例外が発生しました。");
+			}
+			finally
+			{
+				// 例外で抜けても接続を返す
+				if (reader != null)
+				{
+					reader.Close();
+				}
 			}
 			return receiveNum;
 		}
@@ -241,10 +249,11 @@ namespace ZenleVia
 
 			System.Console.WriteLine("画像情報取得コマンド[" + url.Replace(FlickrService.API_KEY, "***") + "]");
 
+			System.Xml.XmlTextReader reader = null;
 			// XmlTextReaderを使ってファイルを開く
 			try
 			{
-				System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(url);
+				reader = new System.Xml.XmlTextReader(url);
 				reader.DtdProcessing = System.Xml.DtdProcessing.Ignore;
 
 				//一時情報
@@ -311,7 +320,6 @@ namespace ZenleVia
 							break;
 					}
 				}
-				reader.Close();
 
 				//オリジナルをとれなかった場合はここで格納
 				if (!is_GetOriginal)
@@ -335,6 +343,14 @@ namespace ZenleVia
 			catch (System.Exception e)
 			{
 				System.Console.WriteLine(e.GetType().FullName + "の例外が発生しました。");
+			}
+			finally
+			{
+				// 例外で抜けても接続を返す
+				if (reader != null)
+				{
+					reader.Close();
+				}
 			}
 			return;
 		}

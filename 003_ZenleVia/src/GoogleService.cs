@@ -323,6 +323,7 @@ namespace ZenleVia
 		private static string HttpGet( string url, CookieContainer cc )
 		{
 			string html = null;
+			WebResponse		res = null;
 			try{
 				// Used only when Content-Type has no charset parameter.
 				string		charset = "SHIFT-JIS";
@@ -330,7 +331,7 @@ namespace ZenleVia
 				HttpWebRequest	req = (HttpWebRequest)WebRequest.Create( url );
 				req.CookieContainer = cc;
 				
-				WebResponse 	res = req.GetResponse();
+				res = req.GetResponse();
 				string			ct = res.ContentType;
 				int				index = ct.IndexOf("charset=");
 				
@@ -349,6 +350,11 @@ namespace ZenleVia
 				strm.Close();
 			} catch ( WebException e ) {
 				Console.WriteLine( e );
+			} finally {
+				// 文字コード名が不明などで途中で抜けても接続を返す
+				if( res != null ){
+					res.Close();
+				}
 			}
 			
 			return html;

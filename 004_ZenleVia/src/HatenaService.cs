@@ -62,10 +62,11 @@ namespace ZenleVia
 		// XML解析
 		private int ReadXML(string url,SerchResult[] result_list ){
 			int count = 0;
+			XmlTextReader reader = null;
 			
 			try{
 				//XMLファイルを読み込む
-				XmlTextReader reader = new XmlTextReader(url);
+				reader = new XmlTextReader(url);
 				reader.DtdProcessing = DtdProcessing.Ignore;
 				bool get_url   = false;
 				bool get_title = false;
@@ -104,12 +105,14 @@ namespace ZenleVia
 							break;
 					}
 				}
-				reader.Close();
 			}catch(XmlException e){
 				Console.WriteLine(e.GetType().FullName + "の例外が発生しました。");
 				Console.WriteLine("XML解析エラー");
 			}catch(Exception e){
 				Console.WriteLine(e.GetType().FullName + "の例外が発生しました。");
+			}finally{
+				// 例外で抜けても接続を返す
+				if(reader != null){reader.Close();}
 			}
 
 			// On a parse error the items read so far are still counted.
@@ -136,8 +139,12 @@ namespace ZenleVia
 			CookieContainer cc = new CookieContainer();
 			string url_getRequestUrl = @"http://f.hatena.ne.jp/search?word=";
 			url_getRequestUrl  += encodedString;
-			// HttpGet returns null on a WebException, so the IndexOf calls below would then throw.
+			// HttpGet returns null on a WebException; the search then finds nothing.
 			string result = HttpGet(url_getRequestUrl, cc);
+			if(result == null){
+				m_ResultNum = 0;
+				return 0;
+				}
 
 			//取得した件数取得  ///
 			int resultIndexStart       = 0;
@@ -214,13 +221,14 @@ namespace ZenleVia
 		// 指定されたURIのリソースをGET
 		private static string HttpGet(string url, CookieContainer cc){
 			string contents = null;
+			WebResponse response = null;
 
 			try{
 				string charset = "SHIFT-JIS";
 				Encoding encoding;
 				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 				request.CookieContainer = cc;						// 一連のリクエスト中でクッキーを使いまわす
-				WebResponse response = request.GetResponse();
+				response = request.GetResponse();
 				//以下メイン処理
 				// HTTP レスポンスからレスポンスのエンコーディングを取得し
 				String contentType = response.ContentType;
@@ -247,6 +255,10 @@ namespace ZenleVia
 				}
 			catch (System.Net.WebException e){
 				Console.WriteLine(e);
+				}
+			finally{
+				// 文字コード名が不明などで途中で抜けても接続を返す
+				if(response != null){response.Close();}
 				}
 			return contents;
 		}

@@ -40,9 +40,10 @@ namespace ZenleVia
         private int ReadXML(string url, SerchResult[] result_list)
         {
             int index = 0;
+            XmlTextReader reader = null;
             try
             {
-                XmlTextReader reader = new XmlTextReader(url);
+                reader = new XmlTextReader(url);
                 reader.DtdProcessing = DtdProcessing.Ignore;
                 bool inImageUrl = false;
                 bool inTitle = false;
@@ -54,13 +55,15 @@ namespace ZenleVia
                     {
                         case XmlNodeType.Element:
                         {
+                            // An empty element such as <photo_title/> has no end tag, so it
+                            // sets no flag.
                             if ("original_image_url" == reader.Name)
                             {
-                                inImageUrl = true;
+                                inImageUrl = !reader.IsEmptyElement;
                             }
                             if ("photo_title" == reader.Name)
                             {
-                                inTitle = true;
+                                inTitle = !reader.IsEmptyElement;
                             }
                             continue;
                         }
@@ -100,7 +103,6 @@ namespace ZenleVia
                         }
                     }
                 }
-                reader.Close();
             }
             catch (XmlException exception1)
             {
@@ -110,6 +112,14 @@ namespace ZenleVia
             catch (Exception exception2)
             {
                 Console.WriteLine(exception2.GetType().FullName + "の例外が発生しました。");
+            }
+            finally
+            {
+                // 例外で抜けても接続を返す
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
             // On a parse or network error the count reached so far is kept, so a partial list is
             // still reported rather than zero.

@@ -94,9 +94,10 @@ namespace ZenleVia
 		private int ReadXML( string url, SerchResult[] result_list )
 		{
 			int index = 0;
+			XmlTextReader reader = null;
 			try{
 				// Passing a URL makes the reader fetch the response over HTTP itself.
-				XmlTextReader reader = new XmlTextReader( url );
+				reader = new XmlTextReader( url );
 				reader.DtdProcessing = DtdProcessing.Ignore;
 				bool flag_getUrlTag = false;
 				bool flag_getThumbnailTag = false;
@@ -192,7 +193,6 @@ namespace ZenleVia
 						break;
 					} //end switch
 				}
-				reader.Close();
 			}catch( XmlException e )
 			{
 				Console.WriteLine( e.GetType().FullName + "の例外が発生しました。");
@@ -201,6 +201,13 @@ namespace ZenleVia
 			catch( Exception e )
 			{
 				Console.WriteLine( e.GetType().FullName + "の例外が発生しました。");
+			}
+			finally
+			{
+				// 例外で抜けても接続を返す
+				if( reader != null ){
+					reader.Close();
+				}
 			}
 			return index;
 		}

@@ -19,6 +19,7 @@ namespace ZenleVia
 		private System.Windows.Forms.Button button_ok;
 
 		private AppWork m_App;
+		private int m_SelectEngineIndex;	// ダイアログで選んでいるプラグイン (決定で AppWork へ書き戻す)
 		/// <summary>
 		/// 必要なデザイナ変数です。
 		/// </summary>
@@ -80,15 +81,11 @@ namespace ZenleVia
 			for( int i = 0; i < App.m_PluginInfo.Length; i ++ ) {
 				comboBox_EngineSelect.Items.Add( App.m_WebImageSearch[i].Name);
 				App.m_WebImageSearch[i].OptionTabProperty.Hide();
-				// ダイアログがページごと拡大するので, ページ自身ではもう拡大しない (Mono では二重に大きくなる)
-				App.m_WebImageSearch[i].OptionTabProperty.AutoScale = false;
-
-				// このﾀﾌﾞは初めからすべてコントロールしないと表示されない
-				tabPage_Option.Controls.Add(App.m_WebImageSearch[i].OptionTabProperty);
 			}
 			// Setting SelectedIndex fires SelectedIndexChanged, which hides the current plugin's
 			// tab and shows the new one's. m_SelectEngineIndex must already be a valid index here,
 			// or this throws.
+			m_SelectEngineIndex = App.m_SelectEngineIndex;
 			comboBox_EngineSelect.SelectedIndex = App.m_SelectEngineIndex;
 			App.GetWebService().OptionTabProperty.Show();
 
@@ -449,6 +446,7 @@ namespace ZenleVia
 			}
 			// The proxy is applied immediately, process-wide, using the values just stored.
 			m_App.SetProxy();
+			m_App.m_SelectEngineIndex = m_SelectEngineIndex;
 
 			// プラグイン固有の設定を取得する
 			m_App.GetWebService().SetPluginOption_FromDialog();
@@ -461,6 +459,9 @@ namespace ZenleVia
 		{
 			// Mono の ShowDialog は埋め込んだプラグインのページを無効にしてしまうので戻す
 			foreach( WebImageSearch.IWebImageSearch service in m_App.m_WebImageSearch ) {
+				// このﾀﾌﾞは初めからすべてコントロールしないと表示されない
+				// ダイアログが自分を拡大し終えた後に加えるので, 開くたびに拡大されず, ページは自分で一度だけ拡大する
+				tabPage_Option.Controls.Add(service.OptionTabProperty);
 				service.OptionTabProperty.Enabled = true;
 			}
 		}
@@ -502,12 +503,12 @@ namespace ZenleVia
 		private void comboBox_EngineSelect_SelectedIndexChanged_1(object sender, System.EventArgs e)
 		{
 			// This hides the old plugin's panel before m_SelectEngineIndex moves. Swapping the
-			// order would leave the old panel visible.
-			m_App.GetWebService().OptionTabProperty.Hide();
-			m_App.m_SelectEngineIndex = comboBox_EngineSelect.SelectedIndex;
-			m_App.GetWebService().OptionTabProperty.Show();
+			// order would leave the old panel visible. AppWork keeps its engine until OK.
+			m_App.m_WebImageSearch[m_SelectEngineIndex].OptionTabProperty.Hide();
+			m_SelectEngineIndex = comboBox_EngineSelect.SelectedIndex;
+			m_App.m_WebImageSearch[m_SelectEngineIndex].OptionTabProperty.Show();
 			// Mono の Show はページを前面に出してプラグインの一覧を隠すので, 開いた時と同じ背面に戻す
-			m_App.GetWebService().OptionTabProperty.SendToBack();
+			m_App.m_WebImageSearch[m_SelectEngineIndex].OptionTabProperty.SendToBack();
 		}
 	}
 }

@@ -156,9 +156,10 @@ namespace ZenleVia
 			XmlSerializer ser = new XmlSerializer(ClassType);
 
 			// XMLファイルへ書き出し☆
-			FileStream fs = new FileStream(xmlFile, FileMode.Create);
-			ser.Serialize(fs, PluginInstance);
-			fs.Close();
+			using (FileStream fs = new FileStream(xmlFile, FileMode.Create))
+			{
+				ser.Serialize(fs, PluginInstance);
+			}
 		}
 
 		/// <summary>
@@ -167,7 +168,6 @@ namespace ZenleVia
 		public IWebImageSearch LoadIniFile()
 		{
 			IWebImageSearch o;
-			FileStream fs;
 
 			String xmlFile = ClassName + ".xml";
 
@@ -179,9 +179,10 @@ namespace ZenleVia
 			try
 			{
 				// XMLファイルから読み込み☆
-				fs = new FileStream(xmlFile, FileMode.Open);
-				o = (IWebImageSearch)ser.Deserialize(fs);
-				fs.Close();
+				using (FileStream fs = new FileStream(xmlFile, FileMode.Open))
+				{
+					o = (IWebImageSearch)ser.Deserialize(fs);
+				}
 			}
 			catch (Exception e)
 			{

@@ -291,9 +291,10 @@ namespace ZenleVia
 			{
 				// A missing or unreadable settings file is not an error. The catch below falls
 				// back to default settings.
-				FileStream fs = new FileStream(fileName, FileMode.Open);
-				app = (AppWork)serializer.Deserialize(fs);
-				fs.Close();
+				using (FileStream fs = new FileStream(fileName, FileMode.Open))
+				{
+					app = (AppWork)serializer.Deserialize(fs);
+				}
 			}
 			catch (Exception e)
 			{
@@ -445,6 +446,7 @@ namespace ZenleVia
 
 		private void menuItem_Config_Click(object sender, EventArgs e)
 		{
+			bool timerEnabled = timer_WallChange.Enabled;
 			timer_WallChange.Enabled = false;
 			Form optionForm = new Form_Option(App);
 			DialogResult result = optionForm.ShowDialog();
@@ -452,6 +454,11 @@ namespace ZenleVia
 			{
 				SaveIniFile();
 				GetNewImageStart();
+			}
+			else
+			{
+				// キャンセルでは自動変更を止める前の状態に戻す
+				timer_WallChange.Enabled = timerEnabled;
 			}
 		}
 
@@ -562,8 +569,7 @@ namespace ZenleVia
 		/// </summary>
 		private int SerchImage()
 		{
-			// Exceptions are only logged. The returned count is then whatever m_ResultNum held
-			// before the call.
+			// Exceptions are only logged, and the search then counts as finding nothing.
 			try
 			{
 				SetStatusText("画像ファイル検索中[" + App.m_StartIndex + "]");
@@ -585,6 +591,7 @@ namespace ZenleVia
 			catch (Exception e)
 			{
 				Console.WriteLine(e.GetType().FullName + "の例外が発生しました。");
+				App.m_ResultNum = 0;
 			}
 			return App.m_ResultNum;
 		}
@@ -627,14 +634,12 @@ namespace ZenleVia
 				{
 					App.m_UrlIndex = App.GetResultMax() - 1;
 					App.m_StartIndex -= App.GetResultMax();
+					// A page that started less than one page size in goes back to offset 0, where
+					// the entry is the overall position itself.
 					if (App.m_StartIndex < 0)
 					{
-						App.m_StartIndex = App.m_ResultNum - App.GetResultMax();
-						if (App.m_StartIndex < 0)
-						{
-							App.m_StartIndex = 0;
-							App.m_UrlIndex = App.m_ResultNum - 1;
-						}
+						App.m_StartIndex = 0;
+						App.m_UrlIndex = App.m_WallIndex;
 					}
 				}
 				else

@@ -27,13 +27,15 @@ namespace ZenleVia
 			System.Console.WriteLine(bitmapFile);
 			// Any format that System.Drawing can load is accepted, because it is re-encoded as BMP
 			// before being handed to the native call.
-			System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(bitmapFile);
+			using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(bitmapFile))
+			{
 			// Every call overwrites the same temp.bmp. SaveWallpaper in SearchForm reads this file
 			// back as "the current wallpaper", so the path must stay the same in both places.
 			string PATH = Path.Combine(System.Windows.Forms.Application.StartupPath, "temp.bmp");
 			System.Console.WriteLine(PATH);
 			bmp.Save(PATH,System.Drawing.Imaging.ImageFormat.Bmp);
             Util_SetWallpaper(PATH, (int)style);
+			}
 		}
 		
 		/// <summary>
@@ -49,16 +51,18 @@ namespace ZenleVia
 			try
 			{
 			
-            System.Net.WebClient wClient_BG = new System.Net.WebClient();
-            Stream strm_BG = wClient_BG.OpenRead(url);
-            System.Drawing.Bitmap bmp_BG = new System.Drawing.Bitmap(strm_BG);
-            strm_BG.Close();
+            // 画像はストリームから読み続けるので, 保存し終わるまでストリームを閉じない
+            using (System.Net.WebClient wClient_BG = new System.Net.WebClient())
+            using (Stream strm_BG = wClient_BG.OpenRead(url))
+            using (System.Drawing.Bitmap bmp_BG = new System.Drawing.Bitmap(strm_BG))
+            {
             // This is the same temp.bmp as in SetWallpaper, so the downloaded image becomes the
             // file that "save wallpaper" exports.
             string PATH = Path.Combine(System.Windows.Forms.Application.StartupPath, "temp.bmp");
             bmp_BG.Save(PATH, System.Drawing.Imaging.ImageFormat.Bmp);
 
             Util_SetWallpaper(PATH, (int)style);
+            }
 			return true;
 			}
 			catch(Exception e)
