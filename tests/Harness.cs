@@ -53,10 +53,7 @@ namespace ZenleVia.Tests
 			{
 				if (s_Stub == null)
 				{
-					TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-					listener.Start();
-					s_Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-					listener.Stop();
+					s_Port = FreePort();
 					ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "webstub.py") + "\" " + s_Port);
 					info.UseShellExecute = false;
 					info.RedirectStandardOutput = true;
@@ -68,6 +65,18 @@ namespace ZenleVia.Tests
 				}
 				return s_Port;
 			}
+		}
+
+		/// <summary>
+		/// いま誰も待ち受けていないループバックのポート
+		/// </summary>
+		public static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
 		}
 
 		public static void StopStub()

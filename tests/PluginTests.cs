@@ -150,10 +150,7 @@ namespace ZenleVia.Tests
 			items = Harness.Search(hatena, "macro", 0);
 			Assert.True(hatena.GetResultNum() > items.Length && items.Length == 50);
 			// 検索ページが取れない (つながらない) ときは例外にならず 0 件
-			System.Net.Sockets.TcpListener closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-			closed.Start();
-			new AppWork().SetProxy(true, "127.0.0.1", ((IPEndPoint)closed.LocalEndpoint).Port);
-			closed.Stop();
+			new AppWork().SetProxy(true, "127.0.0.1", Harness.FreePort());
 			Assert.Empty(Harness.Search(hatena, "macro", 0));
 			Assert.Equal(0, hatena.GetResultNum());
 			new AppWork().SetProxy(true, "127.0.0.1", Harness.Port);

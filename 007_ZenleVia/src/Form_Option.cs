@@ -457,11 +457,11 @@ namespace ZenleVia
 		///-------------------------------------------
 		private void Form_Option_Load(object sender, System.EventArgs e)
 		{
-			// Mono の ShowDialog は埋め込んだプラグインのページを無効にしてしまうので戻す
 			foreach( WebImageSearch.IWebImageSearch service in m_App.m_WebImageSearch ) {
 				// このﾀﾌﾞは初めからすべてコントロールしないと表示されない
 				// ダイアログが自分を拡大し終えた後に加えるので, 開くたびに拡大されず, ページは自分で一度だけ拡大する
 				tabPage_Option.Controls.Add(service.OptionTabProperty);
+				// Mono の ShowDialog は埋め込んだプラグインのページを無効にしてしまうので戻す
 				service.OptionTabProperty.Enabled = true;
 			}
 		}
