@@ -159,13 +159,9 @@ namespace ZenleVia
 							//検索結果数を保存しておく
 							if (reader.Name == "photos")
 							{
-								// Only total is kept. The page and per-page attributes are read
-								// but not stored.
+								// Only total is kept; the page and per-page attributes are skipped.
 								while (reader.MoveToNextAttribute())
 								{
-									bool code = (reader.Name == "page");
-									code = (reader.Name == "pages");
-									code = (reader.Name == "perpage");
 									if (reader.Name == "total")
 									{
 										m_ResultNum = Int32.Parse(reader.Value);
@@ -183,17 +179,10 @@ namespace ZenleVia
 									{
 										tmp_ID = Int32.Parse(reader.Value);
 									}
-									{ bool code = (reader.Name == "owner"); };
-									{ bool code = (reader.Name == "secret"); };
-									{ bool code = (reader.Name == "server"); };
 									if (reader.Name == "title")
 									{
 										tmp_TITLE = reader.Value;
 									}
-									{ bool code = (reader.Name == "farm"); };
-									{ bool code = (reader.Name == "ispublic"); };
-									{ bool code = (reader.Name == "isfriend"); };
-									{ bool code = (reader.Name == "isfamily"); };
 								}
 								//ファイル情報取得
 								ReadXML_PhotoInfo(tmp_ID, result_list[receiveNum]);
@@ -271,7 +260,6 @@ namespace ZenleVia
 					switch (reader.NodeType)
 					{
 						case System.Xml.XmlNodeType.Element:
-							{ bool code = (reader.Name == "sizes"); };
 							if (reader.Name == "size")
 							{
 								//取得初期化
@@ -300,7 +288,6 @@ namespace ZenleVia
 									{
 										tmp_url = reader.Value;
 									}
-									{ bool code = (reader.Name == "url"); };
 								}
 								if (is_Original)
 								{
