@@ -18,7 +18,7 @@ namespace ZenleVia
             this.InitializeComponent();
             // Not top-level so the host can embed this form as a tab page inside its own options
             // dialog.
-            base.TopLevel = false;
+            this.TopLevel = false;
         }
 
         protected override void Dispose(bool disposing)
@@ -38,46 +38,46 @@ namespace ZenleVia
             this.radioButton_OederTypeFavorite = new RadioButton();
             this.radioButton_OederTypeDate = new RadioButton();
             this.groupBox1.SuspendLayout();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.comboBox_CopyrightType.DropDownStyle = ComboBoxStyle.DropDownList;
             this.comboBox_CopyrightType.Items.AddRange(new object[] { "すべて", "クリエイティブコモンズ-帰属", "クリエイティブコモンズ-同一条件許諾", "クリエイティブコモンズ-派生禁止", "クリエイティブコモンズ-帰属-非営利", "クリエイティブコモンズ-帰属-非営利-同一条件許諾", "クリエイティブコモンズ-帰属-非営利-派生禁止" });
-            this.comboBox_CopyrightType.Location = new Point(0x20, 200);
+            this.comboBox_CopyrightType.Location = new Point(32, 200);
             this.comboBox_CopyrightType.Name = "comboBox_CopyrightType";
-            this.comboBox_CopyrightType.Size = new Size(0xd0, 20);
+            this.comboBox_CopyrightType.Size = new Size(208, 20);
             this.comboBox_CopyrightType.TabIndex = 3;
-            this.label1.Location = new Point(0x20, 0xb0);
+            this.label1.Location = new Point(32, 176);
             this.label1.Name = "label1";
-            this.label1.Size = new Size(0x38, 0x18);
+            this.label1.Size = new Size(56, 24);
             this.label1.TabIndex = 4;
             this.label1.Text = "著作権";
             this.groupBox1.Controls.Add(this.radioButton_OederTypeFavorite);
             this.groupBox1.Controls.Add(this.radioButton_OederTypeDate);
-            this.groupBox1.Location = new Point(0x10, 0x60);
+            this.groupBox1.Location = new Point(16, 96);
             this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new Size(240, 0x40);
+            this.groupBox1.Size = new Size(240, 64);
             this.groupBox1.TabIndex = 6;
             this.groupBox1.TabStop = false;
             this.groupBox1.Text = "表示順";
-            this.radioButton_OederTypeFavorite.Location = new Point(0x68, 0x18);
+            this.radioButton_OederTypeFavorite.Location = new Point(104, 24);
             this.radioButton_OederTypeFavorite.Name = "radioButton_OederTypeFavorite";
-            this.radioButton_OederTypeFavorite.Size = new Size(0x80, 0x18);
+            this.radioButton_OederTypeFavorite.Size = new Size(128, 24);
             this.radioButton_OederTypeFavorite.TabIndex = 2;
             this.radioButton_OederTypeFavorite.Text = "お気に入り登録数順";
-            this.radioButton_OederTypeDate.Location = new Point(0x10, 0x18);
+            this.radioButton_OederTypeDate.Location = new Point(16, 24);
             this.radioButton_OederTypeDate.Name = "radioButton_OederTypeDate";
-            this.radioButton_OederTypeDate.Size = new Size(0x40, 0x18);
+            this.radioButton_OederTypeDate.Size = new Size(64, 24);
             this.radioButton_OederTypeDate.TabIndex = 1;
             this.radioButton_OederTypeDate.Text = "新着順";
-            base.AutoScaleBaseSize = new Size(5, 12);
-            base.ClientSize = new Size(0x10f, 0x10f);
-            base.Controls.Add(this.groupBox1);
-            base.Controls.Add(this.label1);
-            base.Controls.Add(this.comboBox_CopyrightType);
-            base.FormBorderStyle = FormBorderStyle.None;
-            base.Name = "OptionTab";
+            this.AutoScaleBaseSize = new Size(5, 12);
+            this.ClientSize = new Size(271, 271);
+            this.Controls.Add(this.groupBox1);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.comboBox_CopyrightType);
+            this.FormBorderStyle = FormBorderStyle.None;
+            this.Name = "OptionTab";
             this.Text = "OptionTab";
             this.groupBox1.ResumeLayout(false);
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         public void SetCopyrightType(CopyrightType type)

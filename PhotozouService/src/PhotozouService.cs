@@ -24,7 +24,7 @@ namespace ZenleVia
 
         public int GetResultMax()
         {
-            return 0x3e8;
+            return 1000;
         }
 
         public int GetResultNum()
@@ -104,14 +104,14 @@ namespace ZenleVia
                     }
                 }
             }
-            catch (XmlException exception1)
+            catch (XmlException e)
             {
-                Console.WriteLine(exception1.GetType().FullName + "の例外が発生しました。");
+                Console.WriteLine(e.GetType().FullName + "の例外が発生しました。");
                 Console.WriteLine("XML解析エラー");
             }
-            catch (Exception exception2)
+            catch (Exception e)
             {
-                Console.WriteLine(exception2.GetType().FullName + "の例外が発生しました。");
+                Console.WriteLine(e.GetType().FullName + "の例外が発生しました。");
             }
             finally
             {
@@ -146,8 +146,7 @@ namespace ZenleVia
             Console.WriteLine("検索開始位置[" + this.GetSerchStartIndex() + "]");
             Console.WriteLine("encodedString[" + encodedText + "]");
             string requestUri = REQUEST_URL;
-            // The limit matches GetResultMax, 0x3e8 = 1000.
-            requestUri = requestUri + "?limit=1000";
+            requestUri = requestUri + "?limit=" + this.GetResultMax();
             requestUri = requestUri + "&keyword=" + keyword;
             requestUri = requestUri + "&order_type=" + orderTypeParams[(int) this.GetOrderType()];
             requestUri = requestUri + "&" + copyrightParams[(int) this.GetCopyrightType()];
