@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Web;
 using WebImageSearch;
-using ZenleVia;
 
 namespace ZenleVia
 {
@@ -251,12 +250,12 @@ namespace ZenleVia
 			url = REQUEST_URL;
 			url += "?appid=" + APPLICATION_ID;
 			url += "&query=" + encodedString;
-			// Array indexes follow the enum order, e.g. SERCH_KEY_AND is index 1 and sends "all".
+			// Array indexes follow the enum order, e.g. KEY_AND is index 1 and sends "all".
 			url += "&type=" + type_val[(int)GetKeyOption()];
 			url += "&format=" + format_val[(int)GetFormatOption()];
 			url += "&coloration=" + color_val[(int)GetColorOption()];
 			url += "&adult_ok=" + adult_val;
-			url += "&language=ja" + "&results=" + 50;
+			url += "&language=ja" + "&results=" + GetResultMax();
 			// The stored index is zero-based while the service expects a one-based start, e.g.
 			// index 50 requests start=51.
 			url += "&start=" + (GetSerchStartIndex()+1);
