@@ -169,7 +169,7 @@ namespace ZenleVia.Tests
 			using (SearchForm form = Harness.StartApp(null))
 			{
 				form.Hide();
-				Harness.Field<MenuItem>(form, "menuItem3").PerformClick();
+				Harness.Field<MenuItem>(form, "menuItem_TaskBarShow").PerformClick();
 				Assert.True(form.Visible);
 			}
 		}

@@ -66,9 +66,9 @@ namespace ZenleVia.Tests
 				{
 					Harness.Field<NumericUpDown>(dialog, "ChangeTimeM").Value = 2;
 					Harness.Field<NumericUpDown>(dialog, "ChangeTimeS").Value = 5;
-					Harness.Field<ComboBox>(dialog, "comboBox1").SelectedIndex = 2;
+					Harness.Field<ComboBox>(dialog, "comboBox_WallLocate").SelectedIndex = 2;
 					Harness.Field<TextBox>(dialog, "textBox_ProxyPort").Text = "abc";
-					Harness.Option<ComboBox>(app.GetWebService(), "comboBox4").SelectedIndex = 0;
+					Harness.Option<ComboBox>(app.GetWebService(), "comboBox_KeyOption").SelectedIndex = 0;
 					Harness.Field<Button>(dialog, "button_ok").PerformClick();
 				});
 				Assert.Equal(125, app.m_WallChangeTime);
@@ -99,7 +99,7 @@ namespace ZenleVia.Tests
 				Harness.WithDialog(form, dialog =>
 				{
 					Harness.Field<NumericUpDown>(dialog, "ChangeTimeM").Value = 7;
-					Harness.Field<ComboBox>(dialog, "comboBox1").SelectedIndex = 1;
+					Harness.Field<ComboBox>(dialog, "comboBox_WallLocate").SelectedIndex = 1;
 					Harness.Field<CheckBox>(dialog, "checkBox_ProxyUse").Checked = false;
 					Harness.Option<CheckBox>(app.GetWebService(), "checkBox_adult_ok").Checked = true;
 					Harness.Field<ComboBox>(dialog, "comboBox_EngineSelect").SelectedIndex = (engine + 1) % app.m_WebImageSearch.Length;

@@ -41,9 +41,9 @@ namespace ZenleVia.Tests
 		{
 			var cases = new[] {
 				Tuple.Create("FlickrService", "comboBox_CopyrightType", 1),
-				Tuple.Create("GoogleService", "comboBox3", 2),
+				Tuple.Create("GoogleService", "comboBox_ColorOption", 2),
 				Tuple.Create("PhotozouService", "comboBox_CopyrightType", 1),
-				Tuple.Create("YahooService", "comboBox2", 2),
+				Tuple.Create("YahooService", "comboBox_FormatOption", 2),
 			};
 			foreach (var c in cases)
 			{

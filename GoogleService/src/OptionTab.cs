@@ -17,9 +17,9 @@ namespace ZenleVia
 		private System.Windows.Forms.TextBox textBox_SerchSizeH;
 		private System.Windows.Forms.Label label9;
 		private System.Windows.Forms.CheckBox checkBox_adult_ok;
-		private System.Windows.Forms.ComboBox comboBox4;
-		private System.Windows.Forms.ComboBox comboBox3;
-		private System.Windows.Forms.ComboBox comboBox2;
+		private System.Windows.Forms.ComboBox comboBox_KeyOption;
+		private System.Windows.Forms.ComboBox comboBox_ColorOption;
+		private System.Windows.Forms.ComboBox comboBox_FormatOption;
 		private System.Windows.Forms.Label label8;
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.Label label10;
@@ -69,9 +69,9 @@ namespace ZenleVia
 			this.textBox_SerchSizeH = new System.Windows.Forms.TextBox();
 			this.label9 = new System.Windows.Forms.Label();
 			this.checkBox_adult_ok = new System.Windows.Forms.CheckBox();
-			this.comboBox4 = new System.Windows.Forms.ComboBox();
-			this.comboBox3 = new System.Windows.Forms.ComboBox();
-			this.comboBox2 = new System.Windows.Forms.ComboBox();
+			this.comboBox_KeyOption = new System.Windows.Forms.ComboBox();
+			this.comboBox_ColorOption = new System.Windows.Forms.ComboBox();
+			this.comboBox_FormatOption = new System.Windows.Forms.ComboBox();
 			this.label8 = new System.Windows.Forms.Label();
 			this.label7 = new System.Windows.Forms.Label();
 			this.label10 = new System.Windows.Forms.Label();
@@ -127,43 +127,43 @@ namespace ZenleVia
 			this.checkBox_adult_ok.TabIndex = 7;
 			this.checkBox_adult_ok.Text = "アダルトサイトを検索対象に含む";
 			//
-			// comboBox4
+			// comboBox_KeyOption
 			//
-			this.comboBox4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.comboBox4.Items.AddRange(new object[] {
+			this.comboBox_KeyOption.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboBox_KeyOption.Items.AddRange(new object[] {
 														   "一つ以上のキーワードを含む（or検索）",
 														   "すべてのキーワードを含む（and検索）",
 														   "キーワードと完全に一致する"} );
-			this.comboBox4.Location = new System.Drawing.Point( 32, 80 );
-			this.comboBox4.Name = "comboBox4";
-			this.comboBox4.Size = new System.Drawing.Size( 208, 20 );
-			this.comboBox4.TabIndex = 1;
+			this.comboBox_KeyOption.Location = new System.Drawing.Point( 32, 80 );
+			this.comboBox_KeyOption.Name = "comboBox_KeyOption";
+			this.comboBox_KeyOption.Size = new System.Drawing.Size( 208, 20 );
+			this.comboBox_KeyOption.TabIndex = 1;
 			// 
-			// comboBox3
+			// comboBox_ColorOption
 			// 
-			this.comboBox3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.comboBox3.Items.AddRange(new object[] {
+			this.comboBox_ColorOption.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboBox_ColorOption.Items.AddRange(new object[] {
 														   "すべて",
 														   "カラー",
 														   "白黒・ｸﾞﾚｰｽｹｰﾙ"} );
-			this.comboBox3.Location = new System.Drawing.Point( 144, 128 );
-			this.comboBox3.Name = "comboBox3";
-			this.comboBox3.Size = new System.Drawing.Size( 88, 20 );
-			this.comboBox3.TabIndex = 3;
+			this.comboBox_ColorOption.Location = new System.Drawing.Point( 144, 128 );
+			this.comboBox_ColorOption.Name = "comboBox_ColorOption";
+			this.comboBox_ColorOption.Size = new System.Drawing.Size( 88, 20 );
+			this.comboBox_ColorOption.TabIndex = 3;
 			//
-			// comboBox2
+			// comboBox_FormatOption
 			//
-			this.comboBox2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.comboBox2.Items.AddRange(new object[] {
+			this.comboBox_FormatOption.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboBox_FormatOption.Items.AddRange(new object[] {
 														   "すべて",
 														   "BMP",
 														   "JPEG",
 														   "GIF",
 														   "PNG"} );
-			this.comboBox2.Location = new System.Drawing.Point( 32, 128 );
-			this.comboBox2.Name = "comboBox2";
-			this.comboBox2.Size = new System.Drawing.Size( 88, 20 );
-			this.comboBox2.TabIndex = 2;
+			this.comboBox_FormatOption.Location = new System.Drawing.Point( 32, 128 );
+			this.comboBox_FormatOption.Name = "comboBox_FormatOption";
+			this.comboBox_FormatOption.Size = new System.Drawing.Size( 88, 20 );
+			this.comboBox_FormatOption.TabIndex = 2;
 			// 
 			// label8
 			// 
@@ -217,9 +217,9 @@ namespace ZenleVia
 			this.Controls.Add( this.label5 );
 			this.Controls.Add( this.label9 );
 			this.Controls.Add( this.checkBox_adult_ok );
-			this.Controls.Add( this.comboBox4 );
-			this.Controls.Add( this.comboBox3 );
-			this.Controls.Add( this.comboBox2 );
+			this.Controls.Add( this.comboBox_KeyOption );
+			this.Controls.Add( this.comboBox_ColorOption );
+			this.Controls.Add( this.comboBox_FormatOption );
 			this.Controls.Add( this.label8 );
 			this.Controls.Add( this.label7 );
 			this.Controls.Add( this.label10 );
@@ -236,15 +236,15 @@ namespace ZenleVia
 			// The enum ordinal is used directly as the list index. It must be below the item
 			// count, or setting SelectedIndex throws ArgumentOutOfRangeException. This list has
 			// three items.
-			comboBox4.SelectedIndex = (int)type;
+			comboBox_KeyOption.SelectedIndex = (int)type;
 		}
 		public void SetFormatOption( WebImageSearch.SerchFormatOption type )
 		{
-			comboBox2.SelectedIndex = (int)type;
+			comboBox_FormatOption.SelectedIndex = (int)type;
 		}
 		public void SetColorOption( WebImageSearch.SerchColorOption type )
 		{
-			comboBox3.SelectedIndex = (int)type;
+			comboBox_ColorOption.SelectedIndex = (int)type;
 		}
 		public void SetAdultOption( bool type )
 		{
@@ -254,15 +254,15 @@ namespace ZenleVia
 		public WebImageSearch.SerchKeyOption GetKeyOption()
 		{
 			// With nothing selected, SelectedIndex is -1, and that value is passed on as the enum.
-			return (WebImageSearch.SerchKeyOption)comboBox4.SelectedIndex;
+			return (WebImageSearch.SerchKeyOption)comboBox_KeyOption.SelectedIndex;
 		}
 		public WebImageSearch.SerchFormatOption GetFormatOption()
 		{
-			return (WebImageSearch.SerchFormatOption)comboBox2.SelectedIndex;
+			return (WebImageSearch.SerchFormatOption)comboBox_FormatOption.SelectedIndex;
 		}
 		public WebImageSearch.SerchColorOption GetColorOption()
 		{
-			return (WebImageSearch.SerchColorOption)comboBox3.SelectedIndex;
+			return (WebImageSearch.SerchColorOption)comboBox_ColorOption.SelectedIndex;
 		}
 		public bool GetAdultOption()
 		{

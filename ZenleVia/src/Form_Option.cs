@@ -10,7 +10,7 @@ namespace ZenleVia
 	/// </summary>
 	public class Form_Option : System.Windows.Forms.Form
 	{
-		private System.Windows.Forms.ComboBox comboBox1;
+		private System.Windows.Forms.ComboBox comboBox_WallLocate;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.Label label4;
 		private System.Windows.Forms.Label label6;
@@ -60,7 +60,7 @@ namespace ZenleVia
 			ChangeTimeM.Value = App.m_WallChangeTime/60;
 			ChangeTimeS.Value = App.m_WallChangeTime%60;
 			// This relies on the enum values lining up with the combo box item order.
-			comboBox1.SelectedIndex = (int)App.m_WallLocate;
+			comboBox_WallLocate.SelectedIndex = (int)App.m_WallLocate;
 			checkBox_AutoChange.Checked = App.m_AutoChange;
 			if( checkBox_AutoChange.Checked ) {
 				ChangeTimeM.Enabled = true;
@@ -115,7 +115,7 @@ namespace ZenleVia
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.comboBox1 = new System.Windows.Forms.ComboBox();
+			this.comboBox_WallLocate = new System.Windows.Forms.ComboBox();
 			this.label2 = new System.Windows.Forms.Label();
 			this.ChangeTimeM = new System.Windows.Forms.NumericUpDown();
 			this.ChangeTimeS = new System.Windows.Forms.NumericUpDown();
@@ -148,17 +148,17 @@ namespace ZenleVia
 			this.groupBox2.SuspendLayout();
 			this.SuspendLayout();
 			// 
-			// comboBox1
+			// comboBox_WallLocate
 			// 
-			this.comboBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.comboBox1.Items.AddRange(new object[] {
+			this.comboBox_WallLocate.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.comboBox_WallLocate.Items.AddRange(new object[] {
 														   "中央に表示",
 														   "並べて表示",
 														   "拡大して表示"});
-			this.comboBox1.Location = new System.Drawing.Point(64, 208);
-			this.comboBox1.Name = "comboBox1";
-			this.comboBox1.Size = new System.Drawing.Size(136, 20);
-			this.comboBox1.TabIndex = 4;
+			this.comboBox_WallLocate.Location = new System.Drawing.Point(64, 208);
+			this.comboBox_WallLocate.Name = "comboBox_WallLocate";
+			this.comboBox_WallLocate.Size = new System.Drawing.Size(136, 20);
+			this.comboBox_WallLocate.TabIndex = 4;
 			// 
 			// label2
 			// 
@@ -293,7 +293,7 @@ namespace ZenleVia
 			// 
 			this.tabPage2.Controls.AddRange(new System.Windows.Forms.Control[] {
 																				   this.label3,
-																				   this.comboBox1,
+																				   this.comboBox_WallLocate,
 																				   this.label4,
 																				   this.checkBox_AutoChange,
 																				   this.label6,
@@ -433,7 +433,7 @@ namespace ZenleVia
 			m_App.m_WallChangeTime	= Min*60 + Sec;
 			m_App.m_AutoChange		= checkBox_AutoChange.Checked;
 			// The index cast back to the enum assumes the combo box items match the enum order.
-			m_App.m_WallLocate		= (AppWork.WallpaperLocation)comboBox1.SelectedIndex;
+			m_App.m_WallLocate		= (AppWork.WallpaperLocation)comboBox_WallLocate.SelectedIndex;
 
 			m_App.m_ProxyUse		= checkBox_ProxyUse.Checked;
 			m_App.m_ProxyAddress	= textBox_ProxyAddress.Text;

@@ -25,12 +25,12 @@ namespace ZenleVia
 		private System.Windows.Forms.ComboBox comboBox_SerchText;
 		private System.Windows.Forms.NotifyIcon notifyIcon1;
 		private System.Windows.Forms.ContextMenu contextMenu_TaskBar;
-		private System.Windows.Forms.MenuItem menuItem1;
-		private System.Windows.Forms.MenuItem menuItem2;
-		private System.Windows.Forms.MenuItem menuItem3;
+		private System.Windows.Forms.MenuItem menuItem_TaskBarConfig;
+		private System.Windows.Forms.MenuItem menuItem_TaskBarExit;
+		private System.Windows.Forms.MenuItem menuItem_TaskBarShow;
 		private AppWork App;
 		private System.Windows.Forms.MenuItem menuItem_SaveWallpaper;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem menuItem_TaskBarSaveWallpaper;
 
 		private static System.Threading.Mutex mutexObject;
 		private static string strAppConstName = "ZenleVia";
@@ -67,10 +67,10 @@ namespace ZenleVia
 			this.comboBox_SerchText = new System.Windows.Forms.ComboBox();
 			this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
 			this.contextMenu_TaskBar = new System.Windows.Forms.ContextMenu();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
+			this.menuItem_TaskBarShow = new System.Windows.Forms.MenuItem();
+			this.menuItem_TaskBarConfig = new System.Windows.Forms.MenuItem();
+			this.menuItem_TaskBarExit = new System.Windows.Forms.MenuItem();
+			this.menuItem_TaskBarSaveWallpaper = new System.Windows.Forms.MenuItem();
 			((System.ComponentModel.ISupportInitialize)(this.statusBarPanel1)).BeginInit();
 			this.SuspendLayout();
 			// 
@@ -177,34 +177,34 @@ namespace ZenleVia
 			// contextMenu_TaskBar
 			// 
 			this.contextMenu_TaskBar.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-				this.menuItem3,
-				this.menuItem1,
-				this.menuItem4,
-				this.menuItem2});
+				this.menuItem_TaskBarShow,
+				this.menuItem_TaskBarConfig,
+				this.menuItem_TaskBarSaveWallpaper,
+				this.menuItem_TaskBarExit});
 			// 
-			// menuItem3
+			// menuItem_TaskBarShow
 			// 
-			this.menuItem3.Index = 0;
-			this.menuItem3.Text = "検索ウィンドウ";
-			this.menuItem3.Click += new System.EventHandler(this.menuItem3_Click);
+			this.menuItem_TaskBarShow.Index = 0;
+			this.menuItem_TaskBarShow.Text = "検索ウィンドウ";
+			this.menuItem_TaskBarShow.Click += new System.EventHandler(this.menuItem_TaskBarShow_Click);
 			// 
-			// menuItem1
+			// menuItem_TaskBarConfig
 			// 
-			this.menuItem1.Index = 1;
-			this.menuItem1.Text = "設定";
-			this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+			this.menuItem_TaskBarConfig.Index = 1;
+			this.menuItem_TaskBarConfig.Text = "設定";
+			this.menuItem_TaskBarConfig.Click += new System.EventHandler(this.menuItem_TaskBarConfig_Click);
 			// 
-			// menuItem2
+			// menuItem_TaskBarExit
 			// 
-			this.menuItem2.Index = 3;
-			this.menuItem2.Text = "終了";
-			this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+			this.menuItem_TaskBarExit.Index = 3;
+			this.menuItem_TaskBarExit.Text = "終了";
+			this.menuItem_TaskBarExit.Click += new System.EventHandler(this.menuItem_TaskBarExit_Click);
 			// 
-			// menuItem4
+			// menuItem_TaskBarSaveWallpaper
 			// 
-			this.menuItem4.Index = 2;
-			this.menuItem4.Text = "名前を付けて壁紙を保存";
-			this.menuItem4.Click += new System.EventHandler(this.menuItem4_Click);
+			this.menuItem_TaskBarSaveWallpaper.Index = 2;
+			this.menuItem_TaskBarSaveWallpaper.Text = "名前を付けて壁紙を保存";
+			this.menuItem_TaskBarSaveWallpaper.Click += new System.EventHandler(this.menuItem_TaskBarSaveWallpaper_Click);
 			// 
 			// SearchForm
 			// 
@@ -740,18 +740,18 @@ namespace ZenleVia
 			this.Show();
 		}
 
-		private void menuItem3_Click(object sender, EventArgs e)
+		private void menuItem_TaskBarShow_Click(object sender, EventArgs e)
 		{
 			this.Show();
 			this.Activate();
 		}
 
-		private void menuItem1_Click(object sender, EventArgs e)
+		private void menuItem_TaskBarConfig_Click(object sender, EventArgs e)
 		{
 			menuItem_Config_Click(sender, e);
 		}
 
-		private void menuItem2_Click(object sender, EventArgs e)
+		private void menuItem_TaskBarExit_Click(object sender, EventArgs e)
 		{
 			menuItem_Exit_Click(sender, e);
 		}
@@ -815,7 +815,7 @@ namespace ZenleVia
 			return true;
 		}
 
-		private void menuItem4_Click(object sender, EventArgs e)
+		private void menuItem_TaskBarSaveWallpaper_Click(object sender, EventArgs e)
 		{
 			if (!SaveWallpaper())
 			{
