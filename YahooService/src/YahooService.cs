@@ -72,8 +72,8 @@ namespace ZenleVia
 		/// <returns>検索結果最大件数</returns>
 		public int GetResultMax()
 		{
-			// Matches the results=50 sent in the request; callers should size result_list to at
-			// least this.
+			// Also sent as results= in the request; callers should size result_list to at least
+			// this.
 			return 50;
 		}
 
